@@ -94,7 +94,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                                     as List<base_cust_ref_ump>;
             if (refUMP == null)
             {
-                Log.Error("variable bracketTimeOvertime does not exist.");
+                Log.Error("variable refUMP does not exist.");
                 return;
             }
 
@@ -420,7 +420,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                                     as List<base_cust_ref_ump>;
             if (refUMP == null)
             {
-                Log.Error("variable bracketTimeOvertime does not exist.");
+                Log.Error("variable refUMP does not exist.");
                 return;
             }
 
@@ -631,8 +631,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
         /// <summary>
         /// Employment variant. Unlike the other two methods, it builds and clamps the wage types
         /// separately for each scheme row and appends every row's result to one list. A row with
-        /// max_type FIXED caps only its own wage types, except that max and min are not reset
-        /// between rows.
+        /// max_type FIXED caps only its own wage types.
         /// </summary>
         public void GenerateWT_BPJSTK(ref Dictionary<string, object> variablePayroll)
         {
@@ -671,7 +670,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                                     as List<base_cust_ref_ump>;
             if (refUMP == null)
             {
-                Log.Error("variable bracketTimeOvertime does not exist.");
+                Log.Error("variable refUMP does not exist.");
                 return;
             }
 
@@ -685,7 +684,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             string rateMin = "0";
             string emparea;
             string empoffice;
-            decimal max = 0, min = 0;
 
             emparea = empAssignmentEffPayPeriod.employee_area.ToString();
             empoffice = empAssignmentEffPayPeriod.employee_office.ToString();
@@ -700,6 +698,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             foreach (var pbp in personalBpjs)
             {
                var BPJStktype = pbp.type;
+                decimal max = 0, min = 0;
 
                 if (pbp.max_type == "FIXED")
                 {
@@ -765,8 +764,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                     {
                         if (min >= bpjsTenagaBPJSRate.FirstOrDefault().Rate)
                         {
-                            // Once set here, max is not reset for the following scheme rows, so it
-                            // stays in force for them unless a later FIXED row overwrites it.
                             max = min;
                         }
                         else
