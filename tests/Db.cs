@@ -28,12 +28,11 @@ namespace ZentaRa.Tests
         }
 
         /// <summary>Removes the landscape's rows from every table.</summary>
-        public static ZentaRaEntities Reset(string landscape)
+        public static void Reset(string landscape)
         {
             ZentaRaEntities ents = new ZentaRaEntities();
             foreach (string table in Tables)
                 ents.Connection.Execute("DELETE FROM " + table + " WHERE landscape = @landscape", new { landscape });
-            return ents;
         }
 
         /// <summary>Inserts one row from the columns of the given objects; the first that names a column gives its value.</summary>
