@@ -112,9 +112,8 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             string rateMin = "0";
             string emparea;
             string empoffice;
-            // max and min are declared once, outside the loop. A scheme row whose max_type is not
-            // FIXED, or whose min_type is not UMP, leaves the decimal from the previous row in
-            // place. Every scheme row is then capped with whatever values hold after the last row.
+            // The loop resolves each scheme row's max and min and writes them back onto the row;
+            // the clamps below take each wage type's own row's values (GetSchemeRowLimits).
             decimal max = 0, min = 0;
 
             emparea = empAssignmentEffPayPeriod.employee_area.ToString();
@@ -160,6 +159,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 if (pb.min_type == "FIXED")
                 {
                     rateMin = pb.min_value;
+                    min = decimal.Parse(rateMin);
                 }
                 else if (pb.min_type == "UMP")
                 {
@@ -177,8 +177,8 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
                 // These rows are the same objects held in the jamsPensConf list that was passed
                 // in. Writing max_value and min_value back here changes that list for every later
-                // caller that reads it in the same run, and a non-FIXED max or non-UMP min is
-                // overwritten with "0".
+                // caller that reads it in the same run, and a non-FIXED max, or a min neither FIXED
+                // nor UMP, is overwritten with "0". GetSchemeRowLimits reads them back.
                 pb.max_value = rateMax;
                 pb.min_value = rateMin;
 
@@ -188,8 +188,8 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             if (personalBpjs.Count() != 0)
             {
                 // Base amounts: one entry for each cumulated wage type whose code equals a scheme
-                // row's base_wt, rounded to whole units, half away from zero. When no cumulated
-                // wage type matches, the next query yields nothing.
+                // row's base_wt, however many rows share it, rounded to whole units, half away from
+                // zero. When no cumulated wage type matches, the next query yields nothing.
                 var bpjsBPJSRate = (from y in personalBpjs.AsParallel()
                                     from z in cumulationWT.AsParallel()
                                     where y.base_wt == z.Code
@@ -201,7 +201,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                         Description = z.Description,
                                         Number = 0,
                                         Rate = Math.Round(z.Rate, 0, MidpointRounding.AwayFromZero)
-                                    }).ToList();
+                                    }).Distinct(new ObjectDistinct<WageType>("Code")).ToList();
 
                 // One wage type for each configured code that is a scheme row's employer_wt or
                 // employee_wt. Number holds the percentage as a fraction and Amount holds rate ×
@@ -231,9 +231,8 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                          Flag = x.valuation[0].ToString()
                                      }
                                        ).ToList();
-                // For a hire or leaver, only wage types flagged prorate1 "Y" are prorated and
-                // clamped. When at least one exists, the "N" types are returned unclamped; only
-                // when none exist are the "N" types clamped without proration.
+                // For a hire or leaver, wage types flagged prorate1 "Y" are prorated and clamped,
+                // and those flagged "N" are clamped without proration.
                 if (thereHiring || thereTermination)
                 {
                     var z = bpjsWageTypes.AsParallel()
@@ -243,7 +242,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
                         foreach (var wageType in z)
                         {
-
+                            GetSchemeRowLimits(personalBpjs, wageType, out max, out min);
                             Log.Info(string.Format("Amount sebelum=" + wageType.Amount));
                             wageType.StartDate = startActiveAssignment;
                             wageType.EndDate = endActiveAssignment;
@@ -278,7 +277,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                             // The amount is capped at max × Number and raised to at least min ×
                             // Number, and the rate is replaced by the limit that was used.
                             // Example: max 12,000,000 and Number 0.04 cap the amount at 480,000.
-                            // With max still 0, any positive amount is pulled down to 0.
                             if (wageType.Amount > max * wageType.Number)
                             {
                                 Log.Info(string.Format("rate*max=" + (max * wageType.Number)));
@@ -303,12 +301,13 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
                         }
                     }
-                    else
+                    // The "N" types are clamped without proration, whether or not there are "Y" types.
                     {
                         var wageTypes = bpjsWageTypes.AsParallel()
                                                 .Where(x => x.Configuration.prorate1 == "N").ToList();
                         foreach (var wageType in wageTypes)
                         {
+                            GetSchemeRowLimits(personalBpjs, wageType, out max, out min);
                             Log.Info(string.Format("Amount sebelum=" + wageType.Amount));
                             wageType.StartDate = startActiveAssignment;
                             wageType.EndDate = endActiveAssignment;
@@ -347,7 +346,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                                 .Where(x => x.Configuration.prorate1 == "Y" || x.Configuration.prorate1 == "N").ToList();
                     foreach (var wageType in wageTypes)
                     {
-
+                        GetSchemeRowLimits(personalBpjs, wageType, out max, out min);
                         if (wageType.Amount > max * wageType.Number)
                         {
                             Log.Info(string.Format("rate*max=" + (max * wageType.Number)));
@@ -471,6 +470,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 if (pbp.min_type == "FIXED")
                 {
                     rateMin = pbp.min_value;
+                    min = decimal.Parse(rateMin);
                 }
                 else if (pbp.min_type == "UMP")
                 {
@@ -501,7 +501,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                                Description = z.Description,
                                                Number = 0,
                                                Rate = Math.Round(z.Rate, 0, MidpointRounding.AwayFromZero)
-                                           }).ToList();
+                                           }).Distinct(new ObjectDistinct<WageType>("Code")).ToList();
                 var bpjsPensiunWageTypes = (from x in wageTypesConf.AsParallel()
                                             from y in personalBpjsPen.AsParallel()
                                             from z in bpjsPensiunBPJSRate.AsParallel()
@@ -536,6 +536,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                         
                             foreach (var wageType in pensiunWageTypes)
                             {
+                                GetSchemeRowLimits(personalBpjsPen, wageType, out max, out min);
                                 wageType.StartDate = startActiveAssignment;
                                 wageType.EndDate = endActiveAssignment;
 
@@ -589,6 +590,12 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                         
 
                     }
+                    // The "N" types are clamped without proration, as in GenerateWT_BPJS.
+                    foreach (var wageType in bpjsPensiunWageTypes.Where(x => x.Configuration.prorate1 == "N"))
+                    {
+                        GetSchemeRowLimits(personalBpjsPen, wageType, out max, out min);
+                        ClampUnprorated(wageType, max, min, startActiveAssignment, endActiveAssignment);
+                    }
                 }
                 else
                 {
@@ -598,7 +605,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                                 .Where(x => x.Configuration.prorate1 == "Y" || x.Configuration.prorate1 == "N").ToList();
                     foreach (var wageType in pensiunWageTypes)
                     {
-                        
+                        GetSchemeRowLimits(personalBpjsPen, wageType, out max, out min);
                         if (wageType.Amount > max * wageType.Number)
                         {
                             Log.Info(string.Format("rate*max=" + (max * wageType.Number)));
@@ -628,6 +635,44 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             }
             variablePayroll["WTGenerated"] = cumulationWT4BPJSPen;
         }
+        /// <summary>
+        /// The max and min of the scheme row whose employer_wt or employee_wt is the wage type's
+        /// code, as the row loop wrote them back onto it. A row without a fixed max is capped as
+        /// in GenerateWT_BPJSTK: at the larger of its min and the wage type's unprorated rate.
+        /// </summary>
+        private static void GetSchemeRowLimits(List<base_cust_ref_jamsostek_pension> schemeRows, WageType wageType,
+                                               out decimal max, out decimal min)
+        {
+            base_cust_ref_jamsostek_pension row = schemeRows.First(y => y.employer_wt == wageType.Code || y.employee_wt == wageType.Code);
+            max = decimal.Parse(row.max_value);
+            min = decimal.Parse(row.min_value);
+            if (max == 0)
+                max = Math.Max(min, wageType.Rate);
+        }
+
+        /// <summary>
+        /// Clamps a wage type that a hire or leaver does not prorate to max × Number and min ×
+        /// Number, over the active assignment, as GenerateWT_BPJS does its "N" types.
+        /// </summary>
+        private static void ClampUnprorated(WageType wageType, decimal max, decimal min,
+                                            string startActiveAssignment, string endActiveAssignment)
+        {
+            wageType.StartDate = startActiveAssignment;
+            wageType.EndDate = endActiveAssignment;
+            if (wageType.Amount > max * wageType.Number)
+            {
+                Log.Info(string.Format("rate*max=" + (max * wageType.Number)));
+                wageType.Rate = Math.Round(max, 0, MidpointRounding.AwayFromZero);
+                wageType.Amount = Math.Round(max * wageType.Number, 0, MidpointRounding.AwayFromZero);
+            }
+            else if (wageType.Amount < min * wageType.Number)
+            {
+                Log.Info(string.Format("rate*min=" + (min * wageType.Number)));
+                wageType.Rate = Math.Round(min, 0, MidpointRounding.AwayFromZero);
+                wageType.Amount = Math.Round(min * wageType.Number, 0, MidpointRounding.AwayFromZero);
+            }
+        }
+
         /// <summary>
         /// Employment variant. Unlike the other two methods, it builds and clamps the wage types
         /// separately for each scheme row and appends every row's result to one list. A row with
@@ -723,6 +768,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 if (pbp.min_type == "FIXED")
                 {
                     rateMin = pbp.min_value;
+                    min = decimal.Parse(rateMin);
                 }
                 else if (pbp.min_type == "UMP")
                 {
@@ -759,8 +805,8 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                     // Without a fixed cap, the cap becomes the larger of the UMP minimum and the
                     // base rate, so it never cuts the unprorated amount below the base. Example:
                     // min 4,000,000 and rate 5,000,000 give max 5,000,000. A base_wt absent from
-                    // cumulationWT makes FirstOrDefault() return null, and .Rate then throws.
-                    if (max == 0)
+                    // cumulationWT gives the row no wage types, and so no cap.
+                    if (max == 0 && bpjsTenagaBPJSRate.Count() != 0)
                     {
                         if (min >= bpjsTenagaBPJSRate.FirstOrDefault().Rate)
                         {
@@ -857,6 +903,9 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                             }
 
                         }
+                        // The "N" types are clamped without proration, as in GenerateWT_BPJS.
+                        foreach (var wageType in bpjsTenagaKerjaBPJSRate.Where(x => x.Configuration.prorate1 == "N"))
+                            ClampUnprorated(wageType, max, min, startActiveAssignment, endActiveAssignment);
                     }
                     else
                     {

@@ -17,12 +17,11 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
         public void GetBracketParameterTimeForOvertime(ZentaRaEntities ents, string landscape, string period, 
             List<string> empIDList, ref Dictionary<string, object> customVariable) 
         {
-            // Fixed days 01 and 31 stand for the whole month; since the dates are compared only as
-            // strings, this works even for shorter months. Only rules valid from on or before the
-            // 1st through on or after the 31st are loaded. A rule that starts or ends mid-month is
-            // left out.
+            // Days 01 and the month's last day stand for the whole month. Only rules valid from on
+            // or before the 1st through on or after the last day are loaded. A rule that starts or
+            // ends mid-month is left out.
             string periodAwalDate              = period + "01";    //20151201
-            string periodAkhirDate             = period + "31";    //20151231
+            string periodAkhirDate             = period + DateTime.DaysInMonth(int.Parse(period.Substring(0, 4)), int.Parse(period.Substring(4, 2)));    //20151231
 
             List<hr_cu_prod_0001> getBracketParameterTimeForOvertime =
                 (from x in ents.hr_cu_prod_0001
@@ -119,8 +118,9 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                     }
 
                     // Type "A" needs both the bracket parameter and the overtime record to be "A".
-                    // The item is made when the overtime ends at or after the bracket start. The
-                    // bracket start is compared as a 4-character "HHmm" string.
+                    // The item is made when the overtime ends at or after the bracket start, or ends
+                    // the next day (day_before_flag "1"). The bracket start is compared as a
+                    // 4-character "HHmm" string.
                     if (p.overtime_type == "A" && l.overtime_data.overtime_type=="A")
                     {
                         if (!string.IsNullOrWhiteSpace(p.time_start))
@@ -136,7 +136,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                             }
                             else
                             {
-                                bool flg = 
+                                bool flg = l.overtime_data.day_before_flag == "1" ||
                                 l.overtime_data.time_end.CompareTo(p.time_start) >= 0; 
                                 if (flg)
                                 {
@@ -223,10 +223,10 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
         public void GetParameterForOvertimeDurationWTGenerated(ZentaRaEntities ents, string landscape, string period,
             List<string> empIDList, ref Dictionary<string, object> customVariable)
         {
-            // Same whole-month window as the bracket rules: the rule must cover day 01 through day
-            // 31 of the period.
+            // Same whole-month window as the bracket rules: the rule must cover day 01 through the
+            // last day of the period.
             string periodAwalDate = period + "01";    //20151201
-            string periodAkhirDate = period + "31";    //20151231
+            string periodAkhirDate = period + DateTime.DaysInMonth(int.Parse(period.Substring(0, 4)), int.Parse(period.Substring(4, 2)));    //20151231
 
             List<hr_cu_prod_0002> getParameterOvertimeDuration =
                 (from x in ents.hr_cu_prod_0002

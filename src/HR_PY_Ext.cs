@@ -38,7 +38,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             cmd.CommandTimeout = 300;
             using (cmd.Connection.CreateConnectionScope())
             {
-                System.Data.Common.DbDataReader DataReader = cmd.ExecuteReader();
+                using System.Data.Common.DbDataReader DataReader = cmd.ExecuteReader();
                 DataTable DataTableSchema = DataReader.GetSchemaTable();
 
                 for (int i = 0; i < DataReader.FieldCount; i++)
@@ -190,7 +190,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             cmd.CommandTimeout = 300;
             using (cmd.Connection.CreateConnectionScope())
             {
-                System.Data.Common.DbDataReader DataReader = cmd.ExecuteReader();
+                using System.Data.Common.DbDataReader DataReader = cmd.ExecuteReader();
 
                 while (DataReader.Read())
                 {

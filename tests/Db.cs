@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dapper;
@@ -80,17 +81,29 @@ namespace ZentaRa.Tests
             };
         }
 
+        /// <summary>E1 hired on 16 December 2015: 12 of December's 23 working days.</summary>
+        public static EmployeeRun Hired(decimal basicWage)
+        {
+            EmployeeRun hired = Run(basicWage);
+            hired.thereHiring = true;
+            hired.startActiveAssignment = "20151216";
+            hired.personalWorkShedule = Enumerable.Range(1, 31).Select(d => new DateTime(2015, 12, d))
+                .Select(d => new PersonalWorkShedule { date = d.ToString("yyyyMMdd"),
+                    working_day = d.DayOfWeek != DayOfWeek.Saturday && d.DayOfWeek != DayOfWeek.Sunday }).ToList();
+            return hired;
+        }
+
         public static PersonalOvertime Overtime(string type, string start, string end, string dayBeforeFlag = "0")
         {
             return new PersonalOvertime { daytype = "WD", wstype = "N", overtime_data = new PersonalOvertimeData
                 { overtime_type = type, time_start = start, time_end = end, day_before_flag = dayBeforeFlag } };
         }
 
-        /// <summary>Opens the period for E1 as the example does, then runs one execution method on E1's variablePayroll.</summary>
+        /// <summary>Opens E1's pay period as the example does, then runs one execution method on E1's variablePayroll.</summary>
         public static List<WageType> Execute(string landscape, EmployeeRun employee, PayrollHost.Execution execution)
         {
             ZentaRaEntities ents = new ZentaRaEntities();
-            PayrollHost.Open(ents, landscape, "201512", new List<string> { employee.emp_id });
+            PayrollHost.Open(ents, landscape, employee.periodPay, new List<string> { employee.emp_id });
             Dictionary<string, object> variablePayroll = PayrollHost.VariablePayroll(ents, landscape, employee);
             execution(ref variablePayroll);
             return (List<WageType>)variablePayroll["WTGenerated"];

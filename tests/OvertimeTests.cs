@@ -13,14 +13,20 @@ namespace ZentaRa.Tests
         {
             const string L = "T_BRACKET";
             Db.Reset(L);
-            Db.Employee(L, "OT_A");
+            Db.Employee(L, "OT_A", "OT_NOV");
             Db.Insert("hr_cu_prod_0001", new { seq = "1", overtime_type = "A", time_start = "1900", wt_generated = "OT_A" }, Db.AnyEmployeeRule(L));
+            Db.Insert("hr_cu_prod_0001", new { seq = "2", overtime_type = "A", time_start = "1900", wt_generated = "OT_NOV", end_date = "20151130" },
+                Db.AnyEmployeeRule(L));
 
             var result = Db.Execute(L, Db.Run(0, Db.Overtime("A", "1700", "2030"), Db.Overtime("A", "1800", "2100")),
                 Custom.GenerateWTBracketTimeOvertime);
 
             Assert.Equal("OT_A 2 0 0", Db.Show(result));
             Assert.Equal(("WT OT_A", "20151201", "20151231"), (result[0].Description, result[0].StartDate, result[0].EndDate));
+            // A rule that ends on the last day of a 30-day month holds for all of that month.
+            var november = Db.Run(0, Db.Overtime("A", "1700", "2030"));
+            november.periodPay = "201511";
+            Assert.Equal("OT_A 1 0 0 | OT_NOV 1 0 0", Db.Show(Db.Execute(L, november, Custom.GenerateWTBracketTimeOvertime)));
         }
 
         [Fact]
@@ -30,9 +36,12 @@ namespace ZentaRa.Tests
             Db.Reset(L);
             Db.Employee(L, "OT_DUR");
             Db.Insert("hr_cu_prod_0002", new { overtime_type = "A", minimal_duration = 2m, repeatable = 1, repeatable_duration = 1.5m,
-                wt_generated = "OT_DUR" }, Db.AnyEmployeeRule(L));
+                wt_generated = "OT_DUR" }, new { end_date = "20150228" }, Db.AnyEmployeeRule(L));
 
-            var result = Db.Execute(L, Db.Run(0, Db.Overtime("A", "1800", "2330")), Custom.GenerateWTDurationOfOvertime);
+            // The rule ends on the last day of February, and holds for all of February.
+            var february = Db.Run(0, Db.Overtime("A", "1800", "2330"));
+            february.periodPay = "201502";
+            var result = Db.Execute(L, february, Custom.GenerateWTDurationOfOvertime);
 
             Assert.Equal("OT_DUR 3 0 0", Db.Show(result));
         }
@@ -77,11 +86,12 @@ namespace ZentaRa.Tests
             // A bracket time that is not 4 digits is logged and makes nothing.
             Db.Insert("hr_cu_prod_0001", new { seq = "3", overtime_type = "A", time_start = "190", wt_generated = "OT_BAD" }, Db.AnyEmployeeRule(L));
 
+            // 2100 to 0130 of the next day ends after the bracket start 1900.
             var result = Db.Execute(L, Db.Run(0,
-                Db.Overtime("A", "1700", "1900"), Db.Overtime("A", "1700", "1859"),
+                Db.Overtime("A", "1700", "1900"), Db.Overtime("A", "1700", "1859"), Db.Overtime("A", "2100", "0130", "1"),
                 Db.Overtime("B", "0700", "0900"), Db.Overtime("B", "0701", "2000")), Custom.GenerateWTBracketTimeOvertime);
 
-            Assert.Equal("OT_A 1 0 0 | OT_B 1 0 0", Db.Show(result));
+            Assert.Equal("OT_A 2 0 0 | OT_B 1 0 0", Db.Show(result));
         }
 
         [Fact]
