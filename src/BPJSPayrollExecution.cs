@@ -159,7 +159,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 if (pb.min_type == "FIXED")
                 {
                     rateMin = pb.min_value;
-                    min = decimal.Parse(rateMin);
                 }
                 else if (pb.min_type == "UMP")
                 {
@@ -470,7 +469,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 if (pbp.min_type == "FIXED")
                 {
                     rateMin = pbp.min_value;
-                    min = decimal.Parse(rateMin);
                 }
                 else if (pbp.min_type == "UMP")
                 {
