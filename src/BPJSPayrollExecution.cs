@@ -130,7 +130,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
             foreach (var pb in personalBpjs)
             {
-                var BPJStype = pb.type;
                 // Both branches store the same value; the hire/termination test changes only what
                 // gets logged. decimal.Parse uses the current culture and throws FormatException
                 // on an empty or non-numeric max_value.
@@ -443,7 +442,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             umpcode = strumpcode.Select(x => x.ump_code).Count() > 0 ? strumpcode.Select(x => x.ump_code).First() : "";
             foreach (var pbp in personalBpjsPen)
             {
-                var BPJSPNtype = pbp.type;
                 if (pbp.max_type == "FIXED")
                 {
                     // Both branches store the same value. This test, unlike the health method,
@@ -740,7 +738,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             List<WageType> wageTypes = new List<WageType>();
             foreach (var pbp in personalBpjs)
             {
-               var BPJStktype = pbp.type;
                 decimal max = 0, min = 0;
 
                 if (pbp.max_type == "FIXED")

@@ -292,11 +292,11 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             // minutes.
             if (day_before_flag == "1")
                 intTimeEnd = intTimeEnd + 24;
-            int resultHour      = int.Parse((intTimeEnd - intTimeStart).ToString());
+            int resultHour      = intTimeEnd - intTimeStart;
 
             int intMinuteEnd    = int.Parse(time_end.Substring(2, 2));
             int intMinuteStart  = int.Parse(time_start.Substring(2, 2));
-            int resultMinute    = int.Parse((intMinuteEnd - intMinuteStart).ToString());
+            int resultMinute    = intMinuteEnd - intMinuteStart;
 
             // Hours and minutes are subtracted separately and the minute part is scaled to
             // hundredths of an hour, so the result is hours times 100. Example: 1730 to 2015 gives
@@ -403,11 +403,11 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                     // 23 = 2 hours and not -22.
                     if (day_before_flag == "1")
                         intTimeEnd = intTimeEnd + 24;
-                    int resultHour = int.Parse((intTimeEnd - intTimeStart).ToString());
+                    int resultHour = intTimeEnd - intTimeStart;
 
                     int intMinuteEnd = int.Parse(time_end.Substring(2, 2));
                     int intMinuteStart = int.Parse(time_start.Substring(2, 2));
-                    int resultMinute = int.Parse((intMinuteEnd - intMinuteStart).ToString());
+                    int resultMinute = intMinuteEnd - intMinuteStart;
 
                     // Same hours-times-100 scale as GetTotalJam. Example: 1800 to 2030 gives 200 +
                     // 50 = 250, and dividing by 100 below gives 2.50 hours.

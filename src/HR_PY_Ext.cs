@@ -39,7 +39,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             using (cmd.Connection.CreateConnectionScope())
             {
                 using System.Data.Common.DbDataReader DataReader = cmd.ExecuteReader();
-                DataTable DataTableSchema = DataReader.GetSchemaTable();
 
                 for (int i = 0; i < DataReader.FieldCount; i++)
                 {
@@ -49,7 +48,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
                 while (DataReader.Read())
                 {
-                    DataRowCollection drc = oResult.Rows;
                     DataRow dr = oResult.NewRow();
 
                     for (int i = 0; i < DataReader.FieldCount; i++)
@@ -194,7 +192,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
                 while (DataReader.Read())
                 {
-                    DataRowCollection drc = oResult.Rows;
                     DataRow dr = oResult.NewRow();
 
                     for (int i = 0; i < DataReader.FieldCount; i++)
