@@ -89,8 +89,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             // An absent or null "refUMP" makes this method log and return before "WTGenerated" is
             // assigned. Any value already stored under that key from an earlier call stays in
             // place.
-            List<base_cust_ref_ump> refUMP = ((Dictionary<string, object>)
-                                                          PayrollDataCache.Instance.CustomVariable)["refUMP"]
+            List<base_cust_ref_ump> refUMP = PayrollDataCache.Instance.CustomVariable["refUMP"]
                                                     as List<base_cust_ref_ump>;
             if (refUMP == null)
             {
@@ -248,7 +247,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                             // of the whole period. decimal division throws DivideByZeroException
                             // if GetBaseProrate returns 0.
                             int workingDay = self.GetWorkingDay(personalWorkShedule, startActiveAssignment, endActiveAssignment, wageType.Configuration.prorate_type);
-                            int baseDays = self.GetBaseProrate(personalWorkShedule, wageType.Configuration.prorate_type, wageType.Configuration.prorate_method, stStartPeriod, stEndPeriod); ;
+                            int baseDays = self.GetBaseProrate(personalWorkShedule, wageType.Configuration.prorate_type, wageType.Configuration.prorate_method, stStartPeriod, stEndPeriod);
                             // A prorated rate that would still reach the cap leaves the rate
                             // unprorated; the clamp below then brings the amount down to the cap.
                             // Example: rate 20,000,000 × 15/30 = 10,000,000 ≥ max 8,000,000, so
@@ -412,8 +411,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 return;
             }
 
-            List<base_cust_ref_ump> refUMP = ((Dictionary<string, object>)
-                                                          PayrollDataCache.Instance.CustomVariable)["refUMP"]
+            List<base_cust_ref_ump> refUMP = PayrollDataCache.Instance.CustomVariable["refUMP"]
                                                     as List<base_cust_ref_ump>;
             if (refUMP == null)
             {
@@ -540,7 +538,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                                                     wageType.Configuration.prorate_type);
                                 int baseDays = self.GetBaseProrate(personalWorkShedule, wageType.Configuration.prorate_type,
                                                                    wageType.Configuration.prorate_method,
-                                                                   stStartPeriod, stEndPeriod); ;
+                                                                   stStartPeriod, stEndPeriod);
 
                                 // A prorated rate that would still reach the cap keeps the full
                                 // rate, and the clamp below sets the amount to max × Number.
@@ -706,8 +704,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 return;
             }
 
-            List<base_cust_ref_ump> refUMP = ((Dictionary<string, object>)
-                                                          PayrollDataCache.Instance.CustomVariable)["refUMP"]
+            List<base_cust_ref_ump> refUMP = PayrollDataCache.Instance.CustomVariable["refUMP"]
                                                     as List<base_cust_ref_ump>;
             if (refUMP == null)
             {
@@ -855,7 +852,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                                                     wageType.Configuration.prorate_type);
                                 int baseDays = self.GetBaseProrate(personalWorkShedule, wageType.Configuration.prorate_type,
                                                                    wageType.Configuration.prorate_method,
-                                                                   stStartPeriod, stEndPeriod); ;
+                                                                   stStartPeriod, stEndPeriod);
                                 // A prorated rate that would still reach the cap keeps the full
                                 // rate, and the clamp below sets the amount to max × Number.
                                 if (wageType.Rate * workingDay / baseDays >= max)

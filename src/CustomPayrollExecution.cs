@@ -200,7 +200,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             // Items with the same wage code are merged into one: Number and Amount are summed, and
             // the other fields are taken from the first item. With no items, WTGenerated becomes
             // an empty list.
-            var wageTypeGrp = bracketOvertimeWageTypes.GroupBy(x => (x).Code)
+            var wageTypeGrp = bracketOvertimeWageTypes.GroupBy(x => x.Code)
                 .Select(g => new WageType
                 {
                     Code = g.Key,
@@ -455,7 +455,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 }
             }
 
-            var wageTypeGrp = durationOvertimeWageTypes.GroupBy(x => (x).Code)
+            var wageTypeGrp = durationOvertimeWageTypes.GroupBy(x => x.Code)
                 .Select(g => new WageType
                 {
                     Code = g.Key,
