@@ -232,12 +232,12 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 // and those flagged "N" are clamped without proration.
                 if (thereHiring || thereTermination)
                 {
-                    var z = bpjsWageTypes.AsParallel()
+                    var proratedWageTypes = bpjsWageTypes.AsParallel()
                         .Where(x => x.Configuration.prorate1 == "Y").ToList();
-                    if (z.Count() != 0)
+                    if (proratedWageTypes.Count() != 0)
                     {
 
-                        foreach (var wageType in z)
+                        foreach (var wageType in proratedWageTypes)
                         {
                             GetSchemeRowLimits(personalBpjs, wageType, out max, out min);
                             Log.Info(string.Format("Amount sebelum=" + wageType.Amount));
@@ -813,7 +813,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                     Log.Info(string.Format("maxAmountTK =" + max));
                     // Number and Amount follow the same percentage rule as the health method,
                     // limited to this row's employer and employee codes.
-                    var bpjsTenagaKerjaBPJSRate = (from x in wageTypesConf.AsParallel()
+                    var bpjsTenagaKerjaWageTypes = (from x in wageTypesConf.AsParallel()
                                                    from z in bpjsTenagaBPJSRate.AsParallel()
                                                    where (x.code == pbp.employer_wt || x.code == pbp.employee_wt) && pbp.base_wt == z.Code
                                                    select new WageType
@@ -837,12 +837,12 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
                     if (thereHiring || thereTermination)
                     {
-                        var pensiunWageTypes = bpjsTenagaKerjaBPJSRate.AsParallel()
+                        var tenagaKerjaWageTypes = bpjsTenagaKerjaWageTypes.AsParallel()
                                                                       .Where(x => x.Configuration.prorate1 == "Y").ToList();
-                        Log.Info(string.Format("Hiring ada tidak=" + pensiunWageTypes.Count().ToString()));
-                        if (pensiunWageTypes.Count() != 0)
+                        Log.Info(string.Format("Hiring ada tidak=" + tenagaKerjaWageTypes.Count().ToString()));
+                        if (tenagaKerjaWageTypes.Count() != 0)
                         {
-                            foreach (var wageType in pensiunWageTypes)
+                            foreach (var wageType in tenagaKerjaWageTypes)
                             {
                                 wageType.StartDate = startActiveAssignment;
                                 wageType.EndDate = endActiveAssignment;
@@ -896,16 +896,16 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
                         }
                         // The "N" types are clamped without proration, as in GenerateWT_BPJS.
-                        foreach (var wageType in bpjsTenagaKerjaBPJSRate.Where(x => x.Configuration.prorate1 == "N"))
+                        foreach (var wageType in bpjsTenagaKerjaWageTypes.Where(x => x.Configuration.prorate1 == "N"))
                             ClampUnprorated(wageType, max, min, startActiveAssignment, endActiveAssignment);
                     }
                     else
                     {
                         // Without a hire or leaver, "Y" and "N" wage types are clamped without
                         // proration.
-                        var pensiunWageTypes = bpjsTenagaKerjaBPJSRate.AsParallel()
+                        var tenagaKerjaWageTypes = bpjsTenagaKerjaWageTypes.AsParallel()
                                                 .Where(x => x.Configuration.prorate1 == "Y" || x.Configuration.prorate1 == "N").ToList();
-                        foreach (var wageType in pensiunWageTypes)
+                        foreach (var wageType in tenagaKerjaWageTypes)
                         {
                             if (wageType.Amount > max * wageType.Number)
                             {
@@ -933,7 +933,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
                     // Every time this block runs, it replaces the previous row's list, so each
                     // row's result is appended exactly once.
-                    cumulationWT4BPJSTK = bpjsTenagaKerjaBPJSRate;
+                    cumulationWT4BPJSTK = bpjsTenagaKerjaWageTypes;
                 }
                 wageTypes.AddRange(cumulationWT4BPJSTK);
             }

@@ -83,29 +83,29 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                 dicOutput.Add("Jumlah PPh", "MT");
 
 
-                StringBuilder strHeader = new StringBuilder();
+                StringBuilder strLine = new StringBuilder();
                 foreach (string s in dicOutput.Keys)
                 {
-                    strHeader.AppendFormat("{0};", s);
+                    strLine.AppendFormat("{0};", s);
                 }
-                strHeader.AppendFormat("Kode Negara{0}", Environment.NewLine);
+                strLine.AppendFormat("Kode Negara{0}", Environment.NewLine);
 
-                sw.Write(strHeader.ToString());
+                sw.Write(strLine.ToString());
 
 
                 for (int i = 0; i < dtReports.Rows.Count; i++)
                 {
-                    strHeader.Clear();
+                    strLine.Clear();
                     foreach (KeyValuePair<string, string> pair in dicOutput)
                     {
                         if (pair.Key == "Pembetulan")
-                            strHeader.Append("0;");
+                            strLine.Append("0;");
                         else
-                            strHeader.AppendFormat("{0};", dtReports.Rows[i][pair.Value].ToString());
+                            strLine.AppendFormat("{0};", dtReports.Rows[i][pair.Value].ToString());
                     }
-                    strHeader.AppendFormat("{0}", Environment.NewLine);
+                    strLine.AppendFormat("{0}", Environment.NewLine);
 
-                    sw.Write(strHeader.ToString());
+                    sw.Write(strLine.ToString());
                 }
                 sw.Close();
 
