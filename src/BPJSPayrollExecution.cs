@@ -290,10 +290,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                 Log.Info(string.Format("rate min akhir=" + wageType.Rate));
                                 Log.Info(string.Format("amount min akhir=" + wageType.Amount));
                             }
-                            else
-                            {
-
-                            }
 
 
                         }
@@ -325,10 +321,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                 Log.Info(string.Format("rate min akhir=" + wageType.Rate));
                                 Log.Info(string.Format("amount min akhir=" + wageType.Amount));
                             }
-                            else
-                            {
-
-                            }
 
 
                         }
@@ -359,10 +351,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                             wageType.Amount = Math.Round(min * wageType.Number, 0, MidpointRounding.AwayFromZero);
                             Log.Info(string.Format("rate min akhir=" + wageType.Rate));
                             Log.Info(string.Format("amount min akhir=" + wageType.Amount));
-                        }
-                        else
-                        {
-
                         }
                     }
                 }
@@ -554,10 +542,7 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
 
                                 Log.Info(string.Format("rate sesudah=" + wageType.Rate));
                                 Log.Info(string.Format("rate number=" + wageType.Number));
-                                // The second Round adds nothing once the first has rounded the
-                                // product to whole units.
                                 wageType.Amount = Math.Round((wageType.Number * wageType.Rate), 0, MidpointRounding.AwayFromZero);
-                                wageType.Amount = Math.Round(wageType.Amount, 0, MidpointRounding.AwayFromZero);
                                 Log.Info(string.Format("wt amount prorate resign/hiring=" + wageType.Amount));
 
                                 if (wageType.Amount > max * wageType.Number)
@@ -575,9 +560,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                     wageType.Amount = Math.Round(min * wageType.Number, 0, MidpointRounding.AwayFromZero);
                                     Log.Info(string.Format("rate min akhir=" + wageType.Rate));
                                     Log.Info(string.Format("amount min akhir=" + wageType.Amount));
-                                }
-                                else
-                                {
                                 }
 
                             }
@@ -615,9 +597,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                             wageType.Amount = Math.Round(min * wageType.Number, 0, MidpointRounding.AwayFromZero);
                             Log.Info(string.Format("rate min akhir=" + wageType.Rate));
                             Log.Info(string.Format("amount min akhir=" + wageType.Amount));
-                        }
-                        else
-                        {
                         }
 
                     }
@@ -870,7 +849,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                 // Amount is recomputed from the prorated rate and rounded to whole
                                 // units.
                                 wageType.Amount = Math.Round((wageType.Number * wageType.Rate), 0, MidpointRounding.AwayFromZero);
-                                wageType.Amount = Math.Round(wageType.Amount, 0, MidpointRounding.AwayFromZero);
                                 Log.Info(string.Format("wt amount prorate resign/hiring=" + wageType.Amount));
 
                                 if (wageType.Amount > max * wageType.Number)
@@ -888,9 +866,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                     wageType.Amount = Math.Round(min * wageType.Number, 0, MidpointRounding.AwayFromZero);
                                     Log.Info(string.Format("rate min akhir=" + wageType.Rate));
                                     Log.Info(string.Format("amount min akhir=" + wageType.Amount));
-                                }
-                                else
-                                {
                                 }
                             }
 
@@ -922,9 +897,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
                                 wageType.Amount = Math.Round(min * wageType.Number, 0, MidpointRounding.AwayFromZero);
                                 Log.Info(string.Format("rate min akhir=" + wageType.Rate));
                                 Log.Info(string.Format("amount min akhir=" + wageType.Amount));
-                            }
-                            else
-                            {
                             }
 
                         }
