@@ -42,7 +42,6 @@ namespace SoldeVex.ZentaRa.Extended.PY.BusinessComponent
             string stEndPeriod = variablePayroll["stEndPeriod"] as string;
             string startActiveAssignment = variablePayroll["startActiveAssignment"] as string;
             string endActiveAssignment = variablePayroll["endActiveAssignment"] as string;
-            string periodPay = variablePayroll["periodPay"] as string;
             // periodReal is the first six characters of stStartPeriod, so stStartPeriod must be
             // non-null and at least six characters long, or Substring throws before anything is
             // logged.
